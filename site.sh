@@ -3,7 +3,7 @@
 # fastcgi-mono-server4 and nginx on 127.0.0.1:8080. "bash site.sh stop" stops them.
 cd "$(dirname "$0")"
 if [ "$1" = stop ]; then
-    kill $(cat /tmp/pg-nginx.pid /tmp/pg-fastcgi.pid)
+    kill $(cat /tmp/pg-nginx.pid /tmp/pg-fastcgi.pid) && rm /tmp/pg-fastcgi.pid
     service mariadb stop
     exit
 fi

@@ -2,8 +2,8 @@
 # Starts the site as the README does, posts to the PayU response page as PayU would,
 # and checks the fund transfer request rows and the PG log.
 cd "$(dirname "$0")/.."
-bash site.sh > /tmp/pg-site.out 2>&1 || { cat /tmp/pg-site.out; exit 1; }
 trap 'bash site.sh stop > /dev/null 2>&1' EXIT
+bash site.sh > /tmp/pg-site.out 2>&1 || { cat /tmp/pg-site.out; exit 1; }
 run=$(date +%s)
 passed=0
 failed=0
