@@ -12,12 +12,13 @@ namespace FT
         public static void WriteLog(string pageName, string methodName, string message, string logType)
         {
             string strLogFolder = HostingEnvironment.MapPath(ConfigurationManager.AppSettings["LogFolder"]);
-            string strLine = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " | " + pageName + " | " + methodName + " | " + message;
+            DateTime dtNow = DateTime.Now;
+            string strLine = dtNow.ToString("yyyy-MM-dd HH:mm:ss") + " | " + pageName + " | " + methodName + " | " + message;
 
             lock (objLock)
             {
                 Directory.CreateDirectory(strLogFolder);
-                File.AppendAllText(Path.Combine(strLogFolder, logType + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log"), strLine + Environment.NewLine);
+                File.AppendAllText(Path.Combine(strLogFolder, logType + "_" + dtNow.ToString("yyyyMMdd") + ".log"), strLine + Environment.NewLine);
             }
         }
     }
