@@ -18,21 +18,6 @@ public partial class PaymentGateway_ResponsePayu : System.Web.UI.Page
 {
  protected HtmlForm form1;
  
-        protected global::System.Web.Profile.DefaultProfile Profile
-        {
-          get
-          {
-              return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
-          }
-        }
-        
-        protected global::ASP.global_asax ApplicationInstance
-        {
-          get
-          {
-              return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
-          }
-        }
     protected void Page_Load(object sender, EventArgs e)
     {
         string strResponse = string.Empty;
